@@ -1,0 +1,31 @@
+// Describes what a source-generated system expects as the corresponding parameter in its For method.
+#nullable enable
+namespace Lormezo.Ecs.Generator
+{
+    /// <summary>
+    /// Each member selects how the generator binds one parameter of a system's For method.
+    /// </summary>
+    internal enum SpanKind
+    {
+        // The archetype's Entities collection.
+        Entities,
+
+        // A writable slice over a component's backing array.
+        Span,
+
+        // A read-only slice over a component's backing array.
+        ReadOnlySpan,
+
+        // An optional writable slice. The value is null when the archetype lacks the component.
+        OptionalSpan,
+
+        // An optional read-only slice. The value is null when the archetype lacks the component.
+        OptionalReadOnlySpan,
+
+        // A tag-membership query: the value is a marker, not a span of data.
+        Tag,
+
+        // The parameter type is unsupported. Carries a generator diagnostic instead.
+        Invalid,
+    }
+}

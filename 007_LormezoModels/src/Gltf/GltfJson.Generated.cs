@@ -1,0 +1,13 @@
+#nullable enable annotations
+
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace Lormezo.Models.Gltf
+{
+    [JsonSourceGenerationOptions(PropertyNamingPolicy = JsonKnownNamingPolicy.CamelCase, ReadCommentHandling = JsonCommentHandling.Disallow)]
+    [JsonSerializable(typeof(global::Lormezo.Models.Gltf.GltfRootDto))]
+    internal partial class GltfJsonContext : JsonSerializerContext
+    {
+    }
+}
