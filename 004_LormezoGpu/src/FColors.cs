@@ -24,7 +24,7 @@ public static class FColors
     public static readonly FColor Turquoise =   new(0.251f, 0.878f, 0.816f, 1f);
     public static readonly FColor Indigo =      new(0.294f, 0f,     0.51f,  1f);
     public static readonly FColor Azure =       new(0.941f, 1f,     1f,     1f);
-    public static readonly FColor AliceBlue =   new(0.941f, 0.972f, 1f,     1f);
+    public static readonly FColor AliceBlue =   new(0.941f, 0.973f, 1f,     1f);
     public static readonly FColor AntiqueWhite= new(0.98f,  0.922f, 0.843f, 1f);
     /// <summary>
     /// Aqua and Cyan hold identical components, as do Lime and Green. Changing one does not change
