@@ -589,3 +589,79 @@ public readonly ref struct Columns<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11>
     static Columns<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11> IColumns<Columns<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11>>.Create(Archetype archetype)
         => new(archetype);
 }
+
+/// <summary>
+/// Twelve-term column view, the element type that the twelve-term query enumerates. It follows the
+/// same rules as the eleven-term form.
+/// </summary>
+public readonly ref struct Columns<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12> : IColumns<Columns<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12>>
+    where T1 : allows ref struct
+    where T2 : allows ref struct
+    where T3 : allows ref struct
+    where T4 : allows ref struct
+    where T5 : allows ref struct
+    where T6 : allows ref struct
+    where T7 : allows ref struct
+    where T8 : allows ref struct
+    where T9 : allows ref struct
+    where T10 : allows ref struct
+    where T11 : allows ref struct
+    where T12 : allows ref struct
+{
+    private readonly Archetype _archetype;
+
+    private Columns(Archetype archetype)
+    {
+        _archetype = archetype;
+    }
+
+    public int Count => _archetype.Count;
+
+    public T1 Item1 => QueryTerm<T1>.Instance.Create(_archetype);
+    public T2 Item2 => QueryTerm<T2>.Instance.Create(_archetype);
+    public T3 Item3 => QueryTerm<T3>.Instance.Create(_archetype);
+    public T4 Item4 => QueryTerm<T4>.Instance.Create(_archetype);
+    public T5 Item5 => QueryTerm<T5>.Instance.Create(_archetype);
+    public T6 Item6 => QueryTerm<T6>.Instance.Create(_archetype);
+    public T7 Item7 => QueryTerm<T7>.Instance.Create(_archetype);
+    public T8 Item8 => QueryTerm<T8>.Instance.Create(_archetype);
+    public T9 Item9 => QueryTerm<T9>.Instance.Create(_archetype);
+    public T10 Item10 => QueryTerm<T10>.Instance.Create(_archetype);
+    public T11 Item11 => QueryTerm<T11>.Instance.Create(_archetype);
+    public T12 Item12 => QueryTerm<T12>.Instance.Create(_archetype);
+
+    /// <summary>
+    /// Creates each of the twelve columns once, in order T1 to T12.
+    /// </summary>
+    public void Deconstruct(
+        out T1 item1,
+        out T2 item2,
+        out T3 item3,
+        out T4 item4,
+        out T5 item5,
+        out T6 item6,
+        out T7 item7,
+        out T8 item8,
+        out T9 item9,
+        out T10 item10,
+        out T11 item11,
+        out T12 item12
+    )
+    {
+        item1 = QueryTerm<T1>.Instance.Create(_archetype);
+        item2 = QueryTerm<T2>.Instance.Create(_archetype);
+        item3 = QueryTerm<T3>.Instance.Create(_archetype);
+        item4 = QueryTerm<T4>.Instance.Create(_archetype);
+        item5 = QueryTerm<T5>.Instance.Create(_archetype);
+        item6 = QueryTerm<T6>.Instance.Create(_archetype);
+        item7 = QueryTerm<T7>.Instance.Create(_archetype);
+        item8 = QueryTerm<T8>.Instance.Create(_archetype);
+        item9 = QueryTerm<T9>.Instance.Create(_archetype);
+        item10 = QueryTerm<T10>.Instance.Create(_archetype);
+        item11 = QueryTerm<T11>.Instance.Create(_archetype);
+        item12 = QueryTerm<T12>.Instance.Create(_archetype);
+    }
+
+    static Columns<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12> IColumns<Columns<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12>>.Create(Archetype archetype)
+        => new(archetype);
+}

@@ -3,6 +3,52 @@ namespace Lormezo.Ecs;
 using System.Runtime.CompilerServices;
 
 /// <summary>
+/// Reads and writes a component of an entity just like a query does, but
+/// while running a system from outside it: random access to the entity
+/// instead of the enumeration order.
+/// </summary>
+/// <typeparam name="T">
+/// The type of the component.
+/// </typeparam>
+public sealed class ComponentLookup<T> : IUpdateScoped where T : struct {
+  private World? _world;
+
+  internal ComponentLookup (CommandBuffer commands) {
+    commands.AddUpdateScoped(this);
+  }
+
+  /// <summary>
+  /// Whether the entity is alive and has the component.
+  /// </summary>
+  public bool Has (Entity entity) {
+    return (_world ?? Lookup.ThrowOutsideUpdate()).IsAliveWith<T>(entity);
+  }
+
+  /// <summary>
+  /// The entity's component.
+  /// </summary>
+  /// <exception cref="System.ArgumentException">The entity is not alive.</exception>
+  /// <exception cref="System.InvalidOperationException">
+  /// The entity lacks the component.
+  /// </exception>
+  public ref T this[Entity entity] {
+    get {
+      return ref (_world ?? Lookup.ThrowOutsideUpdate()).Get<T>(entity);
+    }
+  }
+
+  /// <summary>
+  /// Like <see cref="this[Entity]"/>, without validating the entity or the
+  /// component.
+  /// </summary>
+  public ref T UnsafeGet (Entity entity) {
+    return ref _world!.UnsafeGet<T>(entity);
+  }
+
+  void IUpdateScoped.SetWorld (World? world) => _world = world;
+}
+
+/// <summary>
 /// Reads and writes two components of an entity just like a query does, but
 /// while running a system from outside it: random access to the entity
 /// instead of the enumeration order.

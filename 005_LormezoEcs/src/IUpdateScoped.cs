@@ -8,5 +8,5 @@ internal interface IUpdateScoped {
   /// <summary>
   /// Internal, so only the engine binds a service to its World; outside code cannot rebind it.
   /// </summary>
-  void SetWorld(World world);
+  void SetWorld(World? world);
 }

@@ -12,6 +12,8 @@ public ref struct ColumnsEnumerator<TColumns> where TColumns : IColumns<TColumns
         _archetypes = archetypes;
     }
 
+    public TColumns Current => TColumns.Create(_archetypes.Current);
+
     public bool MoveNext() => _archetypes.MoveNext();
 
     public void Dispose() => _archetypes.Dispose();

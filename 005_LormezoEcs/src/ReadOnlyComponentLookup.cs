@@ -1,6 +1,34 @@
 namespace Lormezo.Ecs;
 
 /// <summary>
+/// Random-access lookup yielding a read-only reference to a component per entity. Sibling of <see cref="ComponentLookup{T}"/>.
+/// </summary>
+public sealed class ReadOnlyComponentLookup<T> : IUpdateScoped where T : struct
+{
+    /// <summary>
+    /// Null outside an update.
+    /// </summary>
+    private World? _world;
+
+    /// <summary>
+    /// Registers with the command buffer, so only the buffer binds or unbinds the world; until then
+    /// every checked member throws.
+    /// </summary>
+    internal ReadOnlyComponentLookup(CommandBuffer commands) => commands.AddUpdateScoped(this);
+
+    /// <summary>Whether <paramref name="entity"/> has the component. Returns false once the entity has been destroyed.</summary>
+    public bool Has(Entity entity) => (_world ?? Lookup.ThrowOutsideUpdate()).IsAliveWith<T>(entity);
+
+    /// <summary>Random access to the component of <paramref name="entity"/>.</summary>
+    public ref readonly T this[Entity entity] => ref (_world ?? Lookup.ThrowOutsideUpdate()).Get<T>(entity);
+
+    /// <summary>Random access without the checks the indexer performs.</summary>
+    public ref readonly T UnsafeGet(Entity entity) => ref _world!.UnsafeGet<T>(entity);
+
+    void IUpdateScoped.SetWorld(World? world) => _world = world;
+}
+
+/// <summary>
 /// Random-access lookup yielding read-only references to 2 components per entity. Sibling of <see cref="ComponentLookup{T1, T2}"/>.
 /// </summary>
 public sealed class ReadOnlyComponentLookup<T1, T2> : IUpdateScoped where T1 : struct where T2 : struct

@@ -27,7 +27,7 @@ public sealed class Unique<T> : IUpdateScoped where T : class {
   /// The buffer sets the world around an update and clears it with null, so Value works only inside
   /// Update.
   /// </summary>
-  void IUpdateScoped.SetWorld (World world) => _isAvailable = world != null;
+  void IUpdateScoped.SetWorld (World? world) => _isAvailable = world != null;
 }
 
 /// <summary>
@@ -60,7 +60,7 @@ public sealed class ReadOnlyUnique<TReadOnly> : IUpdateScoped where TReadOnly : 
     }
   }
 
-  void IUpdateScoped.SetWorld (World world) => _isAvailable = world != null;
+  void IUpdateScoped.SetWorld (World? world) => _isAvailable = world != null;
 }
 
 internal static class Uniques {
