@@ -1,0 +1,9 @@
+// Stand-in for the SDL3 binding XdlSharp: the SDL video, pixel and SDL_ttf declarations Lormezo
+// uses.
+namespace XdlSharp;
+
+public enum SDL_DisplayID : uint { }
+
+public enum SDL_PixelFormat : uint { }
+
+public struct TTF_Font;
