@@ -52,7 +52,7 @@ namespace Lormezo.Testing
             ShortSize size = this.Measure(text, font.Scale);
             // Each side is clamped to at least one pixel because a zero-sized texture cannot be
             // created; the asset's rectangle keeps the true size.
-            Gpu.Texture backingTexture = this._gpuDevice.CreateTexture(new ShortSize(Math.Max(size.Width, (ushort)1), Math.Max(size.Height, (ushort)1)), Gpu.TextureFormat.R8G8B8A8UNorm, Gpu.TextureUsage.Sampler, Gpu.SampleCount.One);
+            Gpu.Texture backingTexture = this._gpuDevice.CreateTexture(new ShortSize(Math.Max(size.Width, (ushort)1), Math.Max(size.Height, (ushort)1)), Gpu.TextureFormat.R8G8B8A8Unorm, Gpu.TextureUsage.Sampler, Gpu.SampleCount.One);
             // The asset holds a borrowed view, so Dispose can invalidate it separately from
             // freeing the backing texture.
             Gpu.BorrowedTexture borrowedTexture = new(backingTexture);

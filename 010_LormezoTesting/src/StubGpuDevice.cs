@@ -61,7 +61,7 @@ public sealed record StubGpuDeviceOptions
 ///
 /// var commandBuffer = device.AcquireCommandBuffer();
 /// var copyPass = commandBuffer.BeginCopyPass();
-/// commandBuffer.UploadToBuffer(copyPass, buffer, new NativeMemory(bytes.ToArray()));
+/// commandBuffer.UploadToBuffer(copyPass, buffer, bytes);
 /// commandBuffer.EndCopyPass(copyPass);
 /// commandBuffer.Submit();
 ///

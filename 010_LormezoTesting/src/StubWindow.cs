@@ -80,7 +80,7 @@ public sealed class StubWindow : Window
 	}
 
 	/// <inheritdoc />
-	public override TextureFormat ColorTargetFormat => TextureFormat.B8G8R8A8_UNorm_SRGB;
+	public override TextureFormat ColorTargetFormat => TextureFormat.B8G8R8A8UnormSrgb;
 
 	/// <inheritdoc />
 	public override bool MouseGrab { get; set; }
