@@ -230,8 +230,8 @@ namespace Lormezo.Ecs.Generator
 					case SpanKind.ReadOnlySpan:
 						typeSpans.Add(element!.ToDisplayString(TypeFormat));
 						break;
-					case SpanKind.EntityRef:
-					case SpanKind.DestroyedEntityRef:
+					case SpanKind.OptionalSpan:
+					case SpanKind.OptionalReadOnlySpan:
 						entityRefs.Add(element!.ToDisplayString(TypeFormat));
 						break;
 				}

@@ -7,4 +7,4 @@ namespace Lormezo.Ecs.Generator;
 /// compare by value.
 /// </summary>
 internal readonly record struct TermExtraction(EquatableArray<TermRegistration> Registrations,
-    DiagnosticInfo? Diagnostic);
+    DiagnosticInfo? Diagnostic = null);

@@ -95,15 +95,6 @@ public sealed class Run<T>(T handle, Action<T> update) : ISystem
 
 public class EcsTests
 {
-    static EcsTests()
-    {
-        QueryTerms.RegisterSpan<Position>();
-        QueryTerms.RegisterReadOnlySpan<Position>();
-        QueryTerms.RegisterReadOnlySpan<Velocity>();
-        QueryTerms.RegisterOptionalReadOnlySpan<Velocity>();
-        QueryTerms.RegisterOptionalReadOnlySpan<Boost>();
-    }
-
     private static (ServiceProvider Provider, UpdateRunner Updates) Build(Action<ServiceCollection>? add = null)
     {
         var services = new ServiceCollection();
@@ -150,13 +141,9 @@ public class EcsTests
             services.AddUnique(game);
             services.AddUnique<Settings, ISettings>(new Settings());
             // Added last to first: IAfter orders them.
-            services.AddSingleton(sp => sp.GetRequiredService<SystemScheduler>().Add(builder => new Cleanup(
-                builder.ComponentLookup<Position>(), builder.ComponentRemover<Velocity>(), builder.EntityDestroyer(), builder.Unique<Game>())));
-            services.AddSingleton(sp => sp.GetRequiredService<SystemScheduler>().Add(builder => new Moving(
-                builder.Query<Movers>(), builder.Unique<Game>())));
-            services.AddSingleton(sp => sp.GetRequiredService<SystemScheduler>().Add(builder => new Spawning(
-                builder.Spawner<MoverSpawner>(), builder.ComponentAdder<Boost>(), builder.ComponentAdder<Frozen>(),
-                builder.ReadOnlyUnique<ISettings>(), builder.Unique<Game>())));
+            services.AddSystem<Cleanup>();
+            services.AddSystem<Moving>();
+            services.AddSystem<Spawning>();
         });
         var placed = provider.GetRequiredService<Placed>();
 
