@@ -3,7 +3,7 @@ using System.Reflection;
 namespace Lormezo.Fitness;
 
 /// <summary>
-/// The inputs to <see cref="OrangeArchitectureConstraints"/>.
+/// The inputs to <see cref="OrangeArchitecture"/>.
 /// </summary>
 public sealed record OrangeArchitectureOptions(string GameName, IReadOnlyList<Assembly> Assemblies)
 {
