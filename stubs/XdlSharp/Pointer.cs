@@ -17,5 +17,5 @@ public readonly unsafe struct Pointer<T> where T : unmanaged
 
     public static implicit operator Pointer<T>(T* value) => new(value);
 
-    public static explicit operator nint(Pointer<T> pointer) => (nint)pointer._value;
+    public static implicit operator nint(Pointer<T> pointer) => (nint)pointer._value;
 }
