@@ -6,6 +6,7 @@ namespace Lormezo.Gpu;
 public enum TextureFormat
 {
     R8G8B8A8Unorm,
+    R8G8B8A8UnormSrgb,
     B8G8R8A8UnormSrgb,
 }
 
@@ -18,7 +19,7 @@ public static class TextureFormatExtensions
     {
         var bytesPerPixel = format switch
         {
-            TextureFormat.R8G8B8A8Unorm or TextureFormat.B8G8R8A8UnormSrgb => 4,
+            TextureFormat.R8G8B8A8Unorm or TextureFormat.R8G8B8A8UnormSrgb or TextureFormat.B8G8R8A8UnormSrgb => 4,
             _ => throw new ArgumentOutOfRangeException(nameof(format), format, null),
         };
         return checked(bytesPerPixel * (int)width * (int)height);
@@ -65,6 +66,50 @@ public enum DepthBufferFormat
     D16Unorm,
     D24UnormS8Uint,
     D32Float,
+}
+
+/// <summary>
+/// How a sampler picks the texels of a sample: the nearest one, or a weighted average of the nearest
+/// four.
+/// </summary>
+public enum TextureFilter
+{
+    Nearest,
+    Linear,
+}
+
+/// <summary>
+/// How a sampler picks between mip levels.
+/// </summary>
+public enum SamplerMipmapMode
+{
+    Nearest,
+    Linear,
+}
+
+/// <summary>
+/// How a sampler reads texture coordinates outside 0..1.
+/// </summary>
+public enum SamplerAddressMode
+{
+    Repeat,
+    MirrorRepeat,
+    ClampToEdge,
+}
+
+/// <summary>
+/// How a comparison sampler compares a sampled depth with the reference value.
+/// </summary>
+public enum CompareOperation
+{
+    Never,
+    Less,
+    Equal,
+    LessOrEqual,
+    Greater,
+    NotEqual,
+    GreaterOrEqual,
+    Always,
 }
 
 public enum IndexElementSize

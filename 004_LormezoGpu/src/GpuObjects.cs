@@ -3,9 +3,55 @@ using XdlSharp;
 namespace Lormezo.Gpu;
 
 /// <summary>
-/// How a sampler reads a texture.
+/// How a sampler reads a texture: its filters, how coordinates outside 0..1 wrap, its mip levels,
+/// anisotropy, and the comparison depth samplers make.
 /// </summary>
-public sealed record SamplerConfig;
+public sealed record SamplerConfig
+{
+    public SamplerConfig(
+        TextureFilter magFilter,
+        TextureFilter minFilter,
+        SamplerMipmapMode mipmapMode,
+        SamplerAddressMode addressModeU,
+        SamplerAddressMode addressModeV,
+        SamplerAddressMode addressModeW,
+        float mipLodBias,
+        float minLod,
+        float maxLod,
+        float maxAnisotropy,
+        bool anisotropyEnabled,
+        CompareOperation compareOperation,
+        bool compareEnabled)
+    {
+        MagFilter = magFilter;
+        MinFilter = minFilter;
+        MipmapMode = mipmapMode;
+        AddressModeU = addressModeU;
+        AddressModeV = addressModeV;
+        AddressModeW = addressModeW;
+        MipLodBias = mipLodBias;
+        MinLod = minLod;
+        MaxLod = maxLod;
+        MaxAnisotropy = maxAnisotropy;
+        AnisotropyEnabled = anisotropyEnabled;
+        CompareOperation = compareOperation;
+        CompareEnabled = compareEnabled;
+    }
+
+    public TextureFilter MagFilter { get; init; }
+    public TextureFilter MinFilter { get; init; }
+    public SamplerMipmapMode MipmapMode { get; init; }
+    public SamplerAddressMode AddressModeU { get; init; }
+    public SamplerAddressMode AddressModeV { get; init; }
+    public SamplerAddressMode AddressModeW { get; init; }
+    public float MipLodBias { get; init; }
+    public float MinLod { get; init; }
+    public float MaxLod { get; init; }
+    public float MaxAnisotropy { get; init; }
+    public bool AnisotropyEnabled { get; init; }
+    public CompareOperation CompareOperation { get; init; }
+    public bool CompareEnabled { get; init; }
+}
 
 /// <summary>
 /// Reads textures for shaders, as the <see cref="SamplerConfig"/> it was made with sets.

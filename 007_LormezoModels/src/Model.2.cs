@@ -21,24 +21,6 @@ public enum AlphaMode
     Blend,
 }
 
-public enum AnimationInterpolation
-{
-    Step,
-
-    Linear,
-
-    CubicSpline,
-}
-
-public enum AnimationPath
-{
-    Translation,
-
-    Rotation,
-
-    Scale,
-}
-
 /// <summary>
 /// Loads a model from a file path; the file name in the interface does not restrict it to glTF.
 /// </summary>

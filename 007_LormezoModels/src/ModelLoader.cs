@@ -130,7 +130,7 @@ public sealed class ModelLoader : IModelLoader
                     using var image = _imageDecoder.Decode(data.Span);
                     texture = scope.Add(_gpuMemorySystem.CreateTexture(
                         image,
-                        TextureFormat.R8G8B8A8Unorm));
+                        TextureFormat.R8G8B8A8UnormSrgb));
                     textures.Add(data, texture);
                 }
                 baseColorTexture = new ModelTexture(texture, material.BaseColorSampler);

@@ -3,7 +3,7 @@ using System.Numerics;
 namespace Lormezo.Models;
 
 /// <summary>
-/// The local transform of a <see cref="Node"/> relative to its parent. The rotation is a unit quaternion
+/// The local transform of a <see cref="ModelNode"/> relative to its parent. The rotation is a unit quaternion
 /// stored in XYZW order.
 /// </summary>
 public readonly record struct NodeTransform(Vector3 Translation, Quaternion Rotation, Vector3 Scale)

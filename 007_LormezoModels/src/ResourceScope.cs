@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Lormezo.Models;
 
 /// <summary>
-/// Keeps track of the resources created while building a <see cref="ModelDocument"/>. If the build fails
+/// Keeps track of the resources created while building a <see cref="Model"/>. If the build fails
 /// before the resources are handed over to the document, disposing the scope disposes them in reverse
 /// order.
 /// </summary>

@@ -4,6 +4,9 @@ namespace XdlSharp;
 
 public enum SDL_DisplayID : uint { }
 
-public enum SDL_PixelFormat : uint { }
+public enum SDL_PixelFormat : uint
+{
+    SDL_PIXELFORMAT_ABGR8888 = 0x16762004u,
+}
 
 public struct TTF_Font;

@@ -43,7 +43,9 @@ public class GpuStandInTests
     {
         var target = _device.CreateTexture(new ShortSize(4, 4), TextureFormat.R8G8B8A8Unorm, TextureUsage.ColorTarget);
         var texture = _device.CreateTexture(new ShortSize(1, 1), TextureFormat.R8G8B8A8Unorm, TextureUsage.Sampler);
-        var sampler = _device.CreateSampler(new SamplerConfig());
+        var sampler = _device.CreateSampler(new SamplerConfig(
+            TextureFilter.Linear, TextureFilter.Linear, SamplerMipmapMode.Nearest, SamplerAddressMode.Repeat, SamplerAddressMode.Repeat,
+            SamplerAddressMode.Repeat, 0, 0, 0, 0, false, CompareOperation.Never, false));
         var pipeline = _device.CreateGraphicsPipeline(default(SDL_GPUGraphicsPipelineCreateInfo));
         var vertices = _device.CreateVertexBufferFor<Position>(3);
         var indices = _device.CreateIndexBuffer(IndexElementSize.ThirtyTwoBit, 3);

@@ -31,9 +31,10 @@ internal static class GlbReader
         uint version = BinaryPrimitives.ReadUInt32LittleEndian(span[4..]);
         uint declaredLength = BinaryPrimitives.ReadUInt32LittleEndian(span[8..]);
 
+        // A file without the GLB magic is read as plain glTF JSON, which has no binary chunk.
         if (magic != Magic)
         {
-            throw new InvalidDataException("The file does not start with the GLB magic 'glTF'.");
+            return new GlbChunks(data, null);
         }
 
         if (version != 2u)

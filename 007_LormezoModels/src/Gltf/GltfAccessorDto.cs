@@ -22,3 +22,8 @@ internal sealed record GltfAccessorDto
     public string? Type { get; init; }
     public GltfSparseDto? Sparse { get; init; }
 }
+
+/// <summary>
+/// glTF sparse storage of an accessor; only its presence is read.
+/// </summary>
+internal sealed record GltfSparseDto;

@@ -82,7 +82,7 @@ internal static class GltfAnimationReader
                 channels.Add(ReadChannel(samplerDtos[samplerIndex], $"{animation}.samplers[{samplerIndex}]", nodeIndex, path, accessors, timesByInput, outputs));
             }
 
-            animations.Add(new ModelAnimation(animationDto.Name, channels.ToImmutable(), modelNodes));
+            animations.Add(new ModelAnimation(animationDto.Name ?? "", channels.ToImmutable(), modelNodes));
         }
 
         return animations.MoveToImmutable();

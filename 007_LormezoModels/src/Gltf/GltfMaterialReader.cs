@@ -97,7 +97,7 @@ internal static class GltfMaterialReader
                 throw new InvalidDataException($"{name}: alphaCutoff {alphaCutoff} is out of range.");
             }
 
-            builder.Add(new MaterialData(material.Name, baseColorFactor, baseColorImage, sampler, alphaMode, alphaCutoff, material.DoubleSided ?? false));
+            builder.Add(new MaterialData(material.Name ?? "", baseColorFactor, baseColorImage, sampler, alphaMode, alphaCutoff, material.DoubleSided ?? false));
         }
 
         return builder.MoveToImmutable();

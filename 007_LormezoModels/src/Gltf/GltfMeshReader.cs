@@ -53,7 +53,7 @@ internal static class GltfMeshReader
                 string name = $"meshes[{meshIndex}].primitives[{primitiveIndex}]";
                 primitives.Add(ReadPrimitive(primitiveDtos[primitiveIndex], name, materialCount, accessors, shared));
             }
-            builder.Add(new MeshData(meshes[meshIndex].Name, primitives.MoveToImmutable()));
+            builder.Add(new MeshData(meshes[meshIndex].Name ?? "", primitives.MoveToImmutable()));
         }
         return builder.MoveToImmutable();
     }

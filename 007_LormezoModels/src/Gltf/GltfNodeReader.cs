@@ -118,7 +118,7 @@ internal static class GltfNodeReader
 			int? parent = parents[index] == -1 ? null : parents[index];
 			// The child list is copied, so the immutable node does not share the array that was
 			// deserialized.
-			nodes.Add(new ModelNode(node.Name, parent, (node.Children ?? []).ToArray().ToImmutableArray(), ReadTransform(node, name), node.Mesh, node.Skin));
+			nodes.Add(new ModelNode(node.Name ?? "", parent, (node.Children ?? []).ToArray().ToImmutableArray(), ReadTransform(node, name), node.Mesh, node.Skin));
 		}
 
 		return nodes.MoveToImmutable();
@@ -199,7 +199,7 @@ internal static class GltfNodeReader
 				}
 			}
 
-			scenes.Add(new ModelScene(sceneDtos[index].Name, roots.ToArray().ToImmutableArray(), CollectMeshNodes(nodes, roots, $"scenes[{index}]", accessors)));
+			scenes.Add(new ModelScene(sceneDtos[index].Name ?? "", roots.ToArray().ToImmutableArray(), CollectMeshNodes(nodes, roots, $"scenes[{index}]", accessors)));
 		}
 
 		return scenes.MoveToImmutable();

@@ -86,7 +86,7 @@ internal static class GltfSkinReader
 				}
 			}
 
-			skins.Add(new ModelSkin(skin.Name, joints.ToArray().ToImmutableArray(), matrices.MoveToImmutable(), skin.Skeleton));
+			skins.Add(new ModelSkin(skin.Name ?? "", joints.ToArray().ToImmutableArray(), matrices.MoveToImmutable(), skin.Skeleton));
 		}
 
 		return skins.MoveToImmutable();
