@@ -47,11 +47,11 @@ public static class TestApp
 		builder.AddSingleton<StubEventSource>(provider => new StubEventSource(provider.GetRequiredService<FrameClock>()));
 		builder.AddAlias<IEventSource, StubEventSource>();
 		builder.AddSingleton<IWindowFactory>(provider => new StubWindowFactory(provider.GetRequiredService<StubGpuDevice>(), provider.GetRequiredService<StubEventSource>()));
-		builder.AddSingleton<StubFontSystem>(provider => new StubFontSystem(defaultWidth: 8, defaultHeight: 16, provider.GetRequiredService<StubGpuDevice>()));
+		builder.AddSingleton<StubFontSystem>(provider => new StubFontSystem(glyphWidth: 8, lineHeight: 16, provider.GetRequiredService<StubGpuDevice>()));
 		builder.AddAlias<IFontSystem, StubFontSystem>();
 
 		// Real GPU services on the stub device, which issues no commands.
-		builder.AddGpuServices();
+		builder.UseGpu();
 
 		// Audio stubs: PipeWire/ALSA device access is unavailable in CI
 		builder.AddSingleton<StubAudioSystem>(_ => new StubAudioSystem());

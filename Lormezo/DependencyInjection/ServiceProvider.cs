@@ -1,13 +1,14 @@
 namespace Lormezo.DependencyInjection;
 
 /// <summary>
-/// Resolves the services of a built <see cref="ServiceCollection"/>.
+/// Resolves the services of a built <see cref="ServiceCollection"/>, and disposes the singletons it made.
 /// </summary>
-public sealed class ServiceProvider
+public sealed class ServiceProvider : IDisposable
 {
     private readonly Dictionary<Type, ServiceRegistration> _registrations;
     private readonly Action<object, Type>[] _activationCallbacks;
     private readonly Dictionary<Type, object> _singletons = [];
+    private readonly List<IDisposable> _made = [];
 
     internal ServiceProvider(Dictionary<Type, ServiceRegistration> registrations, Action<object, Type>[] activationCallbacks)
     {
@@ -47,6 +48,11 @@ public sealed class ServiceProvider
         {
             instance = Activate(registration.Instance ?? registration.Factory!(this), type);
             _singletons[type] = instance;
+
+            if (registration.Instance is null && instance is IDisposable disposable)
+            {
+                _made.Add(disposable);
+            }
         }
 
         return instance;
@@ -61,6 +67,20 @@ public sealed class ServiceProvider
                 GetRequiredService(type);
             }
         }
+    }
+
+    /// <summary>
+    /// Disposes the singletons made by a factory or constructor, the last made first, so each goes
+    /// before what it was made from; instances registered as they are belong to their caller.
+    /// </summary>
+    public void Dispose()
+    {
+        for (var i = _made.Count - 1; i >= 0; i--)
+        {
+            _made[i].Dispose();
+        }
+
+        _made.Clear();
     }
 
     private object Activate(object instance, Type type)

@@ -26,6 +26,22 @@ public readonly record struct GamepadTriggerEventArgs(Gamepad Gamepad, float Val
 public readonly record struct GamepadButtonEventArgs(Gamepad Gamepad, GamepadButton Button, ulong TimestampInNs);
 
 /// <summary>
+/// A mouse button going down or up at <paramref name="Position"/>, in window coordinates of
+/// <paramref name="ViewScope"/>'s window.
+/// </summary>
+public readonly record struct MouseButtonEventArgs(ViewScope ViewScope, MouseButton Button, Vector2 Position, ulong TimestampInNs);
+
+/// <summary>
+/// The mouse wheel turned by <paramref name="Delta"/> with the mouse at <paramref name="Position"/>.
+/// </summary>
+public readonly record struct MouseWheelEventArgs(ViewScope ViewScope, Vector2 Delta, Vector2 Position, ulong TimestampInNs);
+
+/// <summary>
+/// Text typed into <paramref name="ViewScope"/>'s window.
+/// </summary>
+public readonly record struct TextInputEventArgs(ViewScope ViewScope, string Text, ulong TimestampInNs);
+
+/// <summary>
 /// The handlers of one input event, called by order, lowest first, ties in the order they subscribed;
 /// a handler subscribed with a <see cref="ViewScope"/> is called only for that scope's events.
 /// </summary>
