@@ -5,6 +5,8 @@ namespace Lormezo;
 /// </summary>
 public sealed record WindowConfig
 {
+    public string Title { get; init; } = string.Empty;
+
     /// <summary>
     /// Gets the windowed size; <see langword="null"/> gives <see cref="LormezoFactory.DefaultSize"/>.
     /// </summary>

@@ -69,6 +69,18 @@ namespace Lormezo.Headless
                 builder.AddSingleton<IImageWriter>(static _ => new SdlImageWriter());
             }
 
+            // Commands the app registers, and the frame timings the console reports, unless the app
+            // brings its own.
+            if (!builder.IsRegistered<AutomationCommandRegistry>())
+            {
+                builder.AddSingleton(static _ => new AutomationCommandRegistry());
+            }
+
+            if (!builder.IsRegistered<IFrameTimingRecorder>())
+            {
+                builder.AddSingleton<IFrameTimingRecorder>(static _ => new FrameTimingRecorder());
+            }
+
             // The console reads commands from standard input and hands them to the interpreter,
             // which can drive input, capture window images and control the app.
             builder.AddSingleton(static provider => new InputAutomationConsole(
@@ -81,6 +93,9 @@ namespace Lormezo.Headless
                 new StreamReader(Console.OpenStandardInput()),
                 provider.GetRequiredService<AppControl>(),
                 provider.GetRequiredService<IFrameTimingRecorder>()));
+
+            // Its commands are the app's only events, taken once a frame before the updates.
+            builder.AddAlias<IEventSource, InputAutomationConsole>();
 
             return builder;
         }

@@ -34,6 +34,8 @@ public sealed class LormezoAppBuilder : ServiceCollection
         AddDefault(_ => new GamepadService());
         AddDefault(_ => new LormezoConfig());
         AddDefault(_ => new WindowConfig());
+        AddDefault(_ => new LormezoFactory());
+        AddDefault(_ => new PlatformInfo(nativeLibArchitectureFolder: null));
 
         var services = BuildServiceProvider();
         var window = services.GetRequiredService<IWindowFactory>().CreateWindow(

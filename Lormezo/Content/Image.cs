@@ -18,3 +18,15 @@ public sealed class Image(ShortSize size, SDL_PixelFormat pixelFormat, byte[] da
 
     public void Dispose() => _data = [];
 }
+
+/// <summary>
+/// Reads the layout of <see cref="Image"/>s as SDL surfaces take it.
+/// </summary>
+internal static class ImageSurfaces
+{
+    /// <summary>
+    /// Gets the bytes a row of <paramref name="image"/> takes with no padding: its width times the
+    /// bytes a pixel of its format takes, which SDL keeps in the format's lowest byte.
+    /// </summary>
+    internal static int GetPackedPitch(Image image) => image.Size.Width * (int)((uint)image.PixelFormat & 0xFF);
+}

@@ -17,5 +17,10 @@ public readonly unsafe struct Pointer<T> where T : unmanaged
 
     public static implicit operator Pointer<T>(T* value) => new(value);
 
+    /// <summary>
+    /// Gets the pointer as SDL3-CS types the same object.
+    /// </summary>
+    internal TSdl* As<TSdl>() where TSdl : unmanaged => (TSdl*)_value;
+
     public static implicit operator nint(Pointer<T> pointer) => (nint)pointer._value;
 }
