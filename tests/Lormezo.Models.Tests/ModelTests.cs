@@ -62,11 +62,10 @@ public class ModelTests
         binary.AddRange(Png);
         File.WriteAllBytes(Path.Combine(AppContext.BaseDirectory, "triangle.glb"), Glb(TriangleJson, [.. binary]));
 
-        var services = new ServiceCollection();
-        services.AddSingleton<StubGpuDevice>(_ => StubGpuDevice.Create(null));
-        services.AddAlias<GpuDevice, StubGpuDevice>();
-        services.RegisterModelLoading();
-        var provider = services.BuildServiceProvider();
+        var builder = TestApp.CreateBuilder();
+        builder.RegisterModelLoading();
+        using var app = builder.Build();
+        var provider = app.Services;
         var device = provider.GetRequiredService<StubGpuDevice>();
         var model = provider.GetRequiredService<IModelLoader>().Load("triangle.glb");
 
