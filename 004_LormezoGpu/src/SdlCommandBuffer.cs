@@ -154,10 +154,10 @@ internal sealed class SdlRenderPass(CommandBuffer commandBuffer, Pointer<SDL_GPU
         Xdl.SDL_BindGPUFragmentSamplers(renderPass, slot, SdlGpuDevice.SamplerBindings(textures, sampler));
 
     internal override void BindVertexStorageBuffersCore(uint slot, ReadOnlySpan<GpuStorageBuffer> buffers) =>
-        Xdl.SDL_BindGPUVertexStorageBuffers(renderPass, slot, SdlGpuDevice.BufferPointers(buffers));
+        Xdl.SDL_BindGPUVertexStorageBuffers(renderPass, slot, SdlGpuDevice.Pointers(buffers, buffer => buffer.SdlBuffer));
 
     internal override void BindFragmentStorageBuffersCore(uint slot, ReadOnlySpan<GpuStorageBuffer> buffers) =>
-        Xdl.SDL_BindGPUFragmentStorageBuffers(renderPass, slot, SdlGpuDevice.BufferPointers(buffers));
+        Xdl.SDL_BindGPUFragmentStorageBuffers(renderPass, slot, SdlGpuDevice.Pointers(buffers, buffer => buffer.SdlBuffer));
 
     internal override void SetStencilReferenceCore(byte reference) => Xdl.SDL_SetGPUStencilReference(renderPass, reference);
 
@@ -183,20 +183,11 @@ internal sealed class SdlComputePass(Pointer<SDL_GPUComputePass> computePass, ui
     internal override void BindSamplersCore(uint slot, ReadOnlySpan<Texture> textures, Sampler sampler) =>
         Xdl.SDL_BindGPUComputeSamplers(computePass, slot, SdlGpuDevice.SamplerBindings(textures, sampler));
 
-    internal override void BindReadOnlyStorageTexturesCore(uint slot, ReadOnlySpan<Texture> textures)
-    {
-        var pointers = new Pointer<SDL_GPUTexture>[textures.Length];
-
-        for (var i = 0; i < textures.Length; i++)
-        {
-            pointers[i] = textures[i].SdlGpuTexture;
-        }
-
-        Xdl.SDL_BindGPUComputeStorageTextures(computePass, slot, pointers);
-    }
+    internal override void BindReadOnlyStorageTexturesCore(uint slot, ReadOnlySpan<Texture> textures) =>
+        Xdl.SDL_BindGPUComputeStorageTextures(computePass, slot, SdlGpuDevice.Pointers(textures, texture => texture.SdlGpuTexture));
 
     internal override void BindReadOnlyStorageBuffersCore(uint slot, ReadOnlySpan<GpuStorageBuffer> buffers) =>
-        Xdl.SDL_BindGPUComputeStorageBuffers(computePass, slot, SdlGpuDevice.BufferPointers(buffers));
+        Xdl.SDL_BindGPUComputeStorageBuffers(computePass, slot, SdlGpuDevice.Pointers(buffers, buffer => buffer.SdlBuffer));
 
     internal override void DispatchCore(uint groupCountX, uint groupCountY, uint groupCountZ) => Xdl.SDL_DispatchGPUCompute(computePass, groupCountX, groupCountY, groupCountZ);
 

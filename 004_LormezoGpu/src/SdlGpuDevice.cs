@@ -72,13 +72,16 @@ internal sealed class SdlGpuDevice : GpuDevice
         return bindings;
     }
 
-    internal static Pointer<SDL_GPUBuffer>[] BufferPointers(ReadOnlySpan<GpuStorageBuffer> buffers)
+    /// <summary>
+    /// Gets the SDL pointer <paramref name="pointer"/> gives for each of <paramref name="resources"/>.
+    /// </summary>
+    internal static Pointer<T>[] Pointers<TResource, T>(ReadOnlySpan<TResource> resources, Func<TResource, Pointer<T>> pointer) where T : unmanaged
     {
-        var pointers = new Pointer<SDL_GPUBuffer>[buffers.Length];
+        var pointers = new Pointer<T>[resources.Length];
 
-        for (var i = 0; i < buffers.Length; i++)
+        for (var i = 0; i < resources.Length; i++)
         {
-            pointers[i] = buffers[i].SdlBuffer;
+            pointers[i] = pointer(resources[i]);
         }
 
         return pointers;
@@ -171,17 +174,8 @@ internal sealed class SdlGpuDevice : GpuDevice
 
     internal override void ReleaseFenceCore(Pointer<SDL_GPUFence> fence) => Xdl.SDL_ReleaseGPUFence(Device, fence);
 
-    internal override void WaitForFencesCore(ReadOnlySpan<GpuFence> fences, bool waitAll)
-    {
-        var pointers = new Pointer<SDL_GPUFence>[fences.Length];
-
-        for (var i = 0; i < fences.Length; i++)
-        {
-            pointers[i] = fences[i].Pointer;
-        }
-
-        Xdl.SDL_WaitForGPUFences(Device, waitAll, pointers);
-    }
+    internal override void WaitForFencesCore(ReadOnlySpan<GpuFence> fences, bool waitAll) =>
+        Xdl.SDL_WaitForGPUFences(Device, waitAll, Pointers(fences, fence => fence.Pointer));
 
     /// <summary>
     /// Destroys the device, then lets go of the video it started.

@@ -15,9 +15,15 @@ public static class ModelLoadingExtensions
         services.UseGpu();
         // The content source and image decoder the loader reads with, unless the app has its own.
         if (!services.IsRegistered<ContentSource>())
+        {
             services.AddSingleton<ContentSource>();
+        }
+
         if (!services.IsRegistered<IImageDecoder>())
+        {
             services.AddSingleton<IImageDecoder>(_ => new StbImageDecoder());
+        }
+
         services.AddSingleton<IModelLoader, ModelLoader>();
         services.AddSingleton<ModelInstanceFactory>();
         return services;
