@@ -341,6 +341,7 @@ namespace Lormezo.Ecs.Generator
 			source.AppendLine("namespace System.Runtime.CompilerServices");
 			source.AppendLine("{");
 			source.AppendLine("#pragma warning disable CS9113");
+			source.AppendLine("    [global::System.Runtime.CompilerServices.CompilerGenerated]");
 			source.AppendLine("    [global::System.AttributeUsage(global::System.AttributeTargets.Method, AllowMultiple = true)]");
 			source.AppendLine("    file sealed class InterceptsLocationAttribute(int version, string data) : global::System.Attribute;");
 			source.AppendLine("#pragma warning restore CS9113");
@@ -349,6 +350,7 @@ namespace Lormezo.Ecs.Generator
 
 			source.AppendLine("namespace Lormezo.Ecs.Generated");
 			source.AppendLine("{");
+			source.AppendLine("    [global::System.Runtime.CompilerServices.CompilerGenerated]");
 			source.AppendLine("    file static class SystemInterceptors");
 			source.AppendLine("    {");
 

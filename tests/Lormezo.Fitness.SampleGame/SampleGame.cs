@@ -1,5 +1,6 @@
 // A small game that breaks each of the nine Orange checks once; built with MENDED (the
-// Lormezo.Fitness.SampleGame.Mended project) it breaks none. Its systems only exist as types.
+// Lormezo.Fitness.SampleGame.Mended project) it breaks none. Its systems are registered through the generator
+// but never run.
 #pragma warning disable CS9113 // The constructors' parameters are read by reflection only.
 
 using Lormezo;
@@ -89,6 +90,21 @@ namespace Sample.Systems
 #endif
     {
         public void Update() { }
+    }
+}
+
+namespace Sample
+{
+    using Lormezo.DependencyInjection;
+    using Sample.Systems;
+
+    public static class SampleGame
+    {
+        public static void AddSystems(ServiceCollection services)
+        {
+            services.AddSystem<MoveSystem>();
+            services.AddSystem<ScoreSystem>();
+        }
     }
 }
 
