@@ -10,7 +10,7 @@ namespace Lormezo.Headless;
 /// <code>
 /// [@SCOPE] mouse move X Y | mouse by DX DY | mouse down|up|click BUTTON X Y | mouse wheel DX DY X Y | mouse leave
 /// [@SCOPE] key down|up|press KEY       (KEY as SDL names its scancode, without SDL_SCANCODE_: RIGHT, A, SPACE)
-/// [@SCOPE] text TEXT
+/// [@SCOPE] text TEXT                   (TEXT is the rest of the line, its spaces kept)
 /// gamepad connect | gamepad disconnect | gamepad down|up|press BUTTON | gamepad axis AXIS VALUE
 /// [@SCOPE] capture PATH                (saves the window's last frame as a PNG)
 /// quit
@@ -103,7 +103,7 @@ internal sealed class InputAutomationCommandInterpreter
                 _input.KeyPress(Parse<Scancode>(key, "SDL_SCANCODE_"), scope);
                 break;
             case ["text", _, ..]:
-                _input.TextInput(string.Join(' ', words[1..]), scope);
+                _input.TextInput(line[(line.IndexOf("text ", StringComparison.Ordinal) + "text ".Length)..], scope);
                 break;
             case ["gamepad", "connect"]:
                 _input.GamepadConnect();

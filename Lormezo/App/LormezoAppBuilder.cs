@@ -20,18 +20,15 @@ public sealed class LormezoAppBuilder : ServiceCollection
     {
         UpdateRunner.AddTo(this);
         AddDefault(_ => new LormezoFrameClock());
-
-        if (!IsRegistered<FrameClock>())
-        {
-            AddAlias<FrameClock, LormezoFrameClock>();
-        }
-
+        AddDefaultAlias<FrameClock, LormezoFrameClock>();
         AddDefault(_ => new WindowRegistry());
         AddDefault(_ => new AppControl());
         AddDefault(provider => new KeyboardService(provider.GetRequiredService<AppControl>()));
         AddDefault(_ => new MouseService());
         AddDefault(_ => new TextInputService());
         AddDefault(_ => new GamepadService());
+        AddDefaultAlias<IKeyboardService, KeyboardService>();
+        AddDefaultAlias<IGamepadService, GamepadService>();
         AddDefault(_ => new LormezoConfig());
         AddDefault(_ => new WindowConfig());
         AddDefault(_ => new LormezoFactory());
@@ -53,6 +50,14 @@ public sealed class LormezoAppBuilder : ServiceCollection
         if (!IsRegistered<T>())
         {
             AddSingleton(factory);
+        }
+    }
+
+    private void AddDefaultAlias<TAlias, TTarget>() where TTarget : TAlias
+    {
+        if (!IsRegistered<TAlias>())
+        {
+            AddAlias<TAlias, TTarget>();
         }
     }
 }

@@ -56,9 +56,9 @@ public class HeadlessTests
         var interpreter = Interpreter(app, commands);
 
         Assert.Equal(
-            ["ok key down right", "ok mouse click Left 3 4.5", "ok @0 text hi there", "ok gamepad connect", "ok gamepad press A", "ok spawn 2 walkers 2 words"],
-            new[] { "key down right", "mouse click Left 3 4.5", "@0 text  hi there", "gamepad connect", "gamepad press A", "spawn 2 walkers" }.Select(interpreter.Execute));
-        Assert.Equal(["key SDL_SCANCODE_RIGHT", $"click Left {new Vector2(3, 4.5f)}", "text hi there", "pad A"], heard);
+            ["ok key down right", "ok mouse click Left 3 4.5", "ok @0 text a b", "ok gamepad connect", "ok gamepad press A", "ok spawn 2 walkers 2 words"],
+            new[] { "key down right", "mouse click Left 3 4.5", "@0 text a  b", "gamepad connect", "gamepad press A", "spawn 2 walkers" }.Select(interpreter.Execute));
+        Assert.Equal(["key SDL_SCANCODE_RIGHT", $"click Left {new Vector2(3, 4.5f)}", "text a  b", "pad A"], heard);
         Assert.False(app.Services.GetRequiredService<AppControl>().IsQuitRequested);
         interpreter.Execute("quit");
         Assert.True(app.Services.GetRequiredService<AppControl>().IsQuitRequested);

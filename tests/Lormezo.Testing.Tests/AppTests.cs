@@ -17,6 +17,21 @@ public class AppTests
         public void Update() => update();
     }
 
+    private sealed class GamepadWatcher : IUpdatable
+    {
+        private readonly IGamepadService _gamepads;
+
+        public GamepadWatcher(IGamepadService gamepads)
+        {
+            _gamepads = gamepads;
+            gamepads.ButtonPress += e => Seen.Add($"press {e.Button}");
+        }
+
+        public List<string> Seen { get; } = [];
+
+        public void Update() => Seen.Add($"{_gamepads.Gamepads.Count} gamepad");
+    }
+
     [Fact]
     public void TestInputReachesTheGameInTheNextFrameAndEachFrameIsSubmitted()
     {
@@ -61,6 +76,22 @@ public class AppTests
         app.RunFrame();
 
         Assert.Equal(["input", "-3", "5"], _heard);
+    }
+
+    [Fact]
+    public void AGameTakesTheInputInterfacesAndSeesTestInputThroughThem()
+    {
+        var builder = TestApp.CreateBuilder();
+        builder.AddSingleton<GamepadWatcher>();
+        using var app = builder.Build();
+        var input = app.Services.GetRequiredService<TestInput>();
+        input.GamepadConnect();
+        input.GamepadButtonPress(GamepadButton.A);
+
+        app.RunFrame();
+
+        Assert.Equal(["press A", "1 gamepad"], app.Services.GetRequiredService<GamepadWatcher>().Seen);
+        Assert.Same(app.Services.GetRequiredService<KeyboardService>(), app.Services.GetRequiredService<IKeyboardService>());
     }
 
     [Fact]
