@@ -76,7 +76,7 @@ public class ModelTests
         var texture = Assert.Single(model.Materials).BaseColorTexture!;
         Assert.Equal([255, 0, 0, 255, 0, 255, 0, 255], device.ReadTexture(texture.Texture));
         Assert.Equal(TextureFormat.R8G8B8A8UnormSrgb, texture.Texture.Format);
-        Assert.Equal((TextureFilter.Nearest, SamplerAddressMode.ClampToEdge), (texture.Sampler.MagFilter, texture.Sampler.AddressModeU));
+        Assert.Equal((TextureFilter.Nearest, SamplerAddressMode.ClampToEdge, 1000f), (texture.Sampler.MagFilter, texture.Sampler.AddressModeU, texture.Sampler.MaxLod));
 
         var instance = provider.GetRequiredService<ModelInstanceFactory>().Create(model);
         instance.Animate(model.Animations[0], TimeSpan.FromSeconds(.5));

@@ -299,8 +299,8 @@ internal sealed class AccessorReader
 
         long offset = bufferView.ByteOffset ?? 0;
         long length = bufferView.ByteLength ?? throw new InvalidDataException($"{name}: byteLength is missing.");
-        // The length is always taken from the first buffer, whichever buffer index the view names.
-        long bufferLength = _root.Buffers![0].ByteLength!.Value;
+        // The length is taken from the buffer the view names.
+        long bufferLength = _root.Buffers![buffer.Value].ByteLength!.Value;
         // Offset plus length is checked for overflow, and the view must contain at least one byte.
         if (offset < 0 || length < 1 || checked(offset + length) > bufferLength)
         {

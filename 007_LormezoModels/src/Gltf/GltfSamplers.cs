@@ -35,7 +35,7 @@ internal static class GltfSamplers
 	private const int Repeat = 10497;
 
 	/// <summary>The sampler of a texture that names none.</summary>
-	/// <remarks>Linear filtering with the nearest mip level, and repeat addressing.</remarks>
+	/// <remarks>Linear filtering with the nearest mip level, and repeat addressing; 1000, Vulkan's LOD_CLAMP_NONE, leaves every mip level in reach.</remarks>
 	public static SamplerConfig Default { get; } = new(
 		magFilter: TextureFilter.Linear,
 		minFilter: TextureFilter.Linear,
@@ -45,7 +45,7 @@ internal static class GltfSamplers
 		addressModeW: SamplerAddressMode.ClampToEdge,
 		mipLodBias: 0,
 		minLod: 0,
-		maxLod: 0,
+		maxLod: 1000,
 		maxAnisotropy: 0,
 		anisotropyEnabled: false,
 		compareOperation: CompareOperation.Never,
