@@ -220,33 +220,33 @@ namespace Lormezo.Ecs.Generator
 			if (query.TypeKind != TypeKind.Class || query.IsAbstract || ContainsTypeParameter(query) || IsInFileLocalType(query) || !compilation.IsSymbolAccessibleWithin(query, compilation.Assembly) || !query.InstanceConstructors.Any(constructor => constructor.Parameters.IsEmpty && constructor.DeclaredAccessibility == Accessibility.Public))
 				return Fail("PXECS001", $"The query {queryName} must be a non-abstract class without type parameters, accessible anywhere in its assembly, with a public parameterless constructor.", invocation);
 
-			List<string> typeSpans = new();
-			List<string> entityRefs = new();
+			List<string> requiredComponents = new();
+			List<string> optionalComponents = new();
 			foreach (ITypeSymbol argument in GetQueryBase(query).TypeArguments)
 			{
 				switch (ClassifySpan(argument, out ITypeSymbol? element))
 				{
 					case SpanKind.Span:
 					case SpanKind.ReadOnlySpan:
-						typeSpans.Add(element!.ToDisplayString(TypeFormat));
+						requiredComponents.Add(element!.ToDisplayString(TypeFormat));
 						break;
 					case SpanKind.OptionalSpan:
 					case SpanKind.OptionalReadOnlySpan:
-						entityRefs.Add(element!.ToDisplayString(TypeFormat));
+						optionalComponents.Add(element!.ToDisplayString(TypeFormat));
 						break;
 				}
 			}
 
-			typeSpans.AddRange(GetFilters(query, "Lormezo.Ecs.IWith<"));
+			requiredComponents.AddRange(GetFilters(query, "Lormezo.Ecs.IWith<"));
 
-			if (typeSpans.Count == 0)
+			if (requiredComponents.Count == 0)
 				return Fail("PXECS004", $"The query {queryName} must require at least one component through Span<T>, ReadOnlySpan<T> or IWith<...>.", invocation);
 
-			string? contradiction = GetFilters(query, "Lormezo.Ecs.IWithout<").FirstOrDefault(typeSpans.Contains);
+			string? contradiction = GetFilters(query, "Lormezo.Ecs.IWithout<").FirstOrDefault(requiredComponents.Contains);
 			if (contradiction is not null)
 				return Fail("PXECS005", $"The query {queryName} both requires and excludes {contradiction}, so it matches no entity.", invocation);
 
-			string? doubled = GetFilters(query, "Lormezo.Ecs.IWith<").Concat(GetFilters(query, "Lormezo.Ecs.IWithout<")).FirstOrDefault(entityRefs.Contains);
+			string? doubled = GetFilters(query, "Lormezo.Ecs.IWith<").Concat(GetFilters(query, "Lormezo.Ecs.IWithout<")).FirstOrDefault(optionalComponents.Contains);
 			if (doubled is not null)
 				return Fail("PXECS016", $"The query {queryName} reads {doubled} as optional, which its IWith<...> or IWithout<...> also names, so it is always present or always absent.", invocation);
 
