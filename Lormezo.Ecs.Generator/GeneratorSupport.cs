@@ -60,8 +60,8 @@ internal static class GeneratorSupport
             return SpanKind.Invalid;
         }
 
-        var value = named.ConstructedFrom.ToDisplayString();
-        if (value != SpanName && value != ReadOnlySpanName)
+        var definition = named.ConstructedFrom.ToDisplayString();
+        if (definition != SpanName && definition != ReadOnlySpanName)
         {
             return SpanKind.Invalid;
         }
@@ -70,7 +70,7 @@ internal static class GeneratorSupport
         if (element.ToDisplayString() == EntityName)
         {
             // Entities may only be read, so a writable Span of Entity is rejected.
-            return value == ReadOnlySpanName ? SpanKind.Entities : SpanKind.Invalid;
+            return definition == ReadOnlySpanName ? SpanKind.Entities : SpanKind.Invalid;
         }
 
         // Tag is checked before the value-type rule, so a tag element is accepted whatever its
@@ -87,7 +87,7 @@ internal static class GeneratorSupport
             return SpanKind.Invalid;
         }
 
-        return value == SpanName ? SpanKind.Span : SpanKind.ReadOnlySpan;
+        return definition == SpanName ? SpanKind.Span : SpanKind.ReadOnlySpan;
     }
 
     public static bool IsQueryType(INamedTypeSymbol type)
@@ -141,9 +141,9 @@ internal static class GeneratorSupport
 
     public static DiagnosticInfo CreateDiagnostic(string id, string message, Location location)
     {
-        var line = location.GetLineSpan();
-        return new DiagnosticInfo(id, message, line.Path, line.StartLinePosition.Line, line.StartLinePosition.Character,
-            line.EndLinePosition.Line, line.EndLinePosition.Character);
+        var lineSpan = location.GetLineSpan();
+        return new DiagnosticInfo(id, message, lineSpan.Path, lineSpan.StartLinePosition.Line, lineSpan.StartLinePosition.Character,
+            lineSpan.EndLinePosition.Line, lineSpan.EndLinePosition.Character);
     }
 
     public static void Report(SourceProductionContext context, DiagnosticInfo diagnostic)
