@@ -17,11 +17,11 @@ public partial class QueryTermGenerator : IIncrementalGenerator
 
     public void Initialize(IncrementalGeneratorInitializationContext context)
     {
-        IncrementalValuesProvider<TermExtraction?> results = context.SyntaxProvider
+        IncrementalValuesProvider<TermExtraction?> extractions = context.SyntaxProvider
             .CreateSyntaxProvider((node, _) => IsCandidate(node), Extract)
             .Where(e => e.HasValue);
 
-        context.RegisterSourceOutput(results.Collect(), (spc, results) =>
+        context.RegisterSourceOutput(extractions.Collect(), (spc, results) =>
         {
             SortedSet<string> lines = new(System.StringComparer.Ordinal);
 
