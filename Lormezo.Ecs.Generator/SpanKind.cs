@@ -1,9 +1,9 @@
-// Describes what a source-generated system expects as the corresponding parameter in its For method.
+// Describes what a query reads through the corresponding type argument.
 #nullable enable
 namespace Lormezo.Ecs.Generator
 {
     /// <summary>
-    /// Each member selects how the generator binds one parameter of a system's For method.
+    /// Each member selects how the generator treats one type argument of a query.
     /// </summary>
     internal enum SpanKind
     {
