@@ -159,7 +159,7 @@ public static class OrangeArchitecture
 
             // Spawned doubles as Required, so a spawner is disjoint from another spawner that adds
             // a component this one does not.
-            return [.. spawned.Select(component => (Access)new(component, false, AccessKind.StructuralWrite, spawned, [], spawned))];
+            return [.. spawned.Select(component => new Access(component, false, AccessKind.StructuralWrite, spawned, [], spawned))];
         }
 
         // Past the query and spawner cases, only closed generic types from the Ecs assembly can
