@@ -136,11 +136,11 @@ public sealed class SystemBuilder
         // The spawner is created before its layout is resolved because GetSpawnerLayout takes the
         // instance. It is initialized only after its archetype components are in Changed, so a
         // spawner is never handed out without its structural footprint recorded.
-        var status = _world.GetSpawnerLayout<TSpawner>(spawner);
+        var layout = _world.GetSpawnerLayout<TSpawner>(spawner);
         // Every component in the spawned archetype counts as a structural change, since spawning
         // adds entities carrying all of them.
-        AddAll(Contract.Changed, status.Archetype.Components);
-        spawner.Initialize(Commands, status);
+        AddAll(Contract.Changed, layout.Archetype.Components);
+        spawner.Initialize(Commands, layout);
         return spawner;
     }
 
@@ -219,11 +219,11 @@ public sealed class SystemBuilder
             T2>() where T1 : struct
         where T2 : struct
     {
-        var asType = typeof(ComponentLookup<T1, T2>);
+        var lookupType = typeof(ComponentLookup<T1, T2>);
         // The ids are listed in the same order as the type arguments, so a duplicate reported by
         // AddLookup names the matching generic argument.
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
-StaticTypeIdMap<ComponentTypes, T2>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T2>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a three-component mutator lookup and reserves its exclusive writes for graph validation.
@@ -238,10 +238,10 @@ StaticTypeIdMap<ComponentTypes, T2>.Id}; return new (AddLookup(asType, ids));
         where T2 : struct
         where T3 : struct
     {
-        var asType = typeof(ComponentLookup<T1, T2, T3>);
+        var lookupType = typeof(ComponentLookup<T1, T2, T3>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
-StaticTypeIdMap<ComponentTypes, T3>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T3>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a four-component mutator lookup and reserves its exclusive writes for graph validation.
@@ -259,11 +259,11 @@ StaticTypeIdMap<ComponentTypes, T3>.Id}; return new (AddLookup(asType, ids));
         where T3 : struct
         where T4 : struct
     {
-        var asType = typeof(ComponentLookup<T1, T2, T3, T4>);
+        var lookupType = typeof(ComponentLookup<T1, T2, T3, T4>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
 StaticTypeIdMap<ComponentTypes, T3>.Id,
-StaticTypeIdMap<ComponentTypes, T4>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T4>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a five-component mutator lookup and reserves its exclusive writes for graph validation.
@@ -284,12 +284,12 @@ StaticTypeIdMap<ComponentTypes, T4>.Id}; return new (AddLookup(asType, ids));
         where T4 : struct
         where T5 : struct
     {
-        var asType = typeof(ComponentLookup<T1, T2, T3, T4, T5>);
+        var lookupType = typeof(ComponentLookup<T1, T2, T3, T4, T5>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
 StaticTypeIdMap<ComponentTypes, T3>.Id,
 StaticTypeIdMap<ComponentTypes, T4>.Id,
-StaticTypeIdMap<ComponentTypes, T5>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T5>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a six-component mutator lookup and reserves its exclusive writes for graph validation.
@@ -313,13 +313,13 @@ StaticTypeIdMap<ComponentTypes, T5>.Id}; return new (AddLookup(asType, ids));
         where T5 : struct
         where T6 : struct
     {
-        var asType = typeof(ComponentLookup<T1, T2, T3, T4, T5, T6>);
+        var lookupType = typeof(ComponentLookup<T1, T2, T3, T4, T5, T6>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
 StaticTypeIdMap<ComponentTypes, T3>.Id,
 StaticTypeIdMap<ComponentTypes, T4>.Id,
 StaticTypeIdMap<ComponentTypes, T5>.Id,
-StaticTypeIdMap<ComponentTypes, T6>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T6>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a seven-component mutator lookup and reserves its exclusive writes for graph validation.
@@ -346,14 +346,14 @@ StaticTypeIdMap<ComponentTypes, T6>.Id}; return new (AddLookup(asType, ids));
         where T6 : struct
         where T7 : struct
     {
-        var asType = typeof(ComponentLookup<T1, T2, T3, T4, T5, T6, T7>);
+        var lookupType = typeof(ComponentLookup<T1, T2, T3, T4, T5, T6, T7>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
 StaticTypeIdMap<ComponentTypes, T3>.Id,
 StaticTypeIdMap<ComponentTypes, T4>.Id,
 StaticTypeIdMap<ComponentTypes, T5>.Id,
 StaticTypeIdMap<ComponentTypes, T6>.Id,
-StaticTypeIdMap<ComponentTypes, T7>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T7>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a eight-component mutator lookup and reserves its exclusive writes for graph validation.
@@ -383,7 +383,7 @@ StaticTypeIdMap<ComponentTypes, T7>.Id}; return new (AddLookup(asType, ids));
         where T7 : struct
         where T8 : struct
     {
-        var asType = typeof(ComponentLookup<T1, T2, T3, T4, T5, T6, T7, T8>);
+        var lookupType = typeof(ComponentLookup<T1, T2, T3, T4, T5, T6, T7, T8>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
 StaticTypeIdMap<ComponentTypes, T3>.Id,
@@ -391,7 +391,7 @@ StaticTypeIdMap<ComponentTypes, T4>.Id,
 StaticTypeIdMap<ComponentTypes, T5>.Id,
 StaticTypeIdMap<ComponentTypes, T6>.Id,
 StaticTypeIdMap<ComponentTypes, T7>.Id,
-StaticTypeIdMap<ComponentTypes, T8>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T8>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a two-component read lookup and reserves its shared reads for graph validation.
@@ -403,9 +403,9 @@ StaticTypeIdMap<ComponentTypes, T8>.Id}; return new (AddLookup(asType, ids));
             T2>() where T1 : struct
         where T2 : struct
     {
-        var asType = typeof(ReadOnlyComponentLookup<T1, T2>);
+        var lookupType = typeof(ReadOnlyComponentLookup<T1, T2>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
-StaticTypeIdMap<ComponentTypes, T2>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T2>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a three-component read lookup and reserves its shared reads for graph validation.
@@ -420,10 +420,10 @@ StaticTypeIdMap<ComponentTypes, T2>.Id}; return new (AddLookup(asType, ids));
         where T2 : struct
         where T3 : struct
     {
-        var asType = typeof(ReadOnlyComponentLookup<T1, T2, T3>);
+        var lookupType = typeof(ReadOnlyComponentLookup<T1, T2, T3>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
-StaticTypeIdMap<ComponentTypes, T3>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T3>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a four-component read lookup and reserves its shared reads for graph validation.
@@ -441,11 +441,11 @@ StaticTypeIdMap<ComponentTypes, T3>.Id}; return new (AddLookup(asType, ids));
         where T3 : struct
         where T4 : struct
     {
-        var asType = typeof(ReadOnlyComponentLookup<T1, T2, T3, T4>);
+        var lookupType = typeof(ReadOnlyComponentLookup<T1, T2, T3, T4>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
 StaticTypeIdMap<ComponentTypes, T3>.Id,
-StaticTypeIdMap<ComponentTypes, T4>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T4>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a five-component read lookup and reserves its shared reads for graph validation.
@@ -466,12 +466,12 @@ StaticTypeIdMap<ComponentTypes, T4>.Id}; return new (AddLookup(asType, ids));
         where T4 : struct
         where T5 : struct
     {
-        var asType = typeof(ReadOnlyComponentLookup<T1, T2, T3, T4, T5>);
+        var lookupType = typeof(ReadOnlyComponentLookup<T1, T2, T3, T4, T5>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
 StaticTypeIdMap<ComponentTypes, T3>.Id,
 StaticTypeIdMap<ComponentTypes, T4>.Id,
-StaticTypeIdMap<ComponentTypes, T5>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T5>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a six-component read lookup and reserves its shared reads for graph validation.
@@ -495,13 +495,13 @@ StaticTypeIdMap<ComponentTypes, T5>.Id}; return new (AddLookup(asType, ids));
         where T5 : struct
         where T6 : struct
     {
-        var asType = typeof(ReadOnlyComponentLookup<T1, T2, T3, T4, T5, T6>);
+        var lookupType = typeof(ReadOnlyComponentLookup<T1, T2, T3, T4, T5, T6>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
 StaticTypeIdMap<ComponentTypes, T3>.Id,
 StaticTypeIdMap<ComponentTypes, T4>.Id,
 StaticTypeIdMap<ComponentTypes, T5>.Id,
-StaticTypeIdMap<ComponentTypes, T6>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T6>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a seven-component read lookup and reserves its shared reads for graph validation.
@@ -528,14 +528,14 @@ StaticTypeIdMap<ComponentTypes, T6>.Id}; return new (AddLookup(asType, ids));
         where T6 : struct
         where T7 : struct
     {
-        var asType = typeof(ReadOnlyComponentLookup<T1, T2, T3, T4, T5, T6, T7>);
+        var lookupType = typeof(ReadOnlyComponentLookup<T1, T2, T3, T4, T5, T6, T7>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
 StaticTypeIdMap<ComponentTypes, T3>.Id,
 StaticTypeIdMap<ComponentTypes, T4>.Id,
 StaticTypeIdMap<ComponentTypes, T5>.Id,
 StaticTypeIdMap<ComponentTypes, T6>.Id,
-StaticTypeIdMap<ComponentTypes, T7>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T7>.Id}; return new (AddLookup(lookupType, ids));
     }
     /// <summary>
     /// Creates a eight-component read lookup and reserves its shared reads for graph validation.
@@ -565,7 +565,7 @@ StaticTypeIdMap<ComponentTypes, T7>.Id}; return new (AddLookup(asType, ids));
         where T7 : struct
         where T8 : struct
     {
-        var asType = typeof(ReadOnlyComponentLookup<T1, T2, T3, T4, T5, T6, T7, T8>);
+        var lookupType = typeof(ReadOnlyComponentLookup<T1, T2, T3, T4, T5, T6, T7, T8>);
         System.Span<int> ids = stackalloc int[]{ StaticTypeIdMap<ComponentTypes, T1>.Id,
 StaticTypeIdMap<ComponentTypes, T2>.Id,
 StaticTypeIdMap<ComponentTypes, T3>.Id,
@@ -573,6 +573,6 @@ StaticTypeIdMap<ComponentTypes, T4>.Id,
 StaticTypeIdMap<ComponentTypes, T5>.Id,
 StaticTypeIdMap<ComponentTypes, T6>.Id,
 StaticTypeIdMap<ComponentTypes, T7>.Id,
-StaticTypeIdMap<ComponentTypes, T8>.Id}; return new (AddLookup(asType, ids));
+StaticTypeIdMap<ComponentTypes, T8>.Id}; return new (AddLookup(lookupType, ids));
     }
 }
