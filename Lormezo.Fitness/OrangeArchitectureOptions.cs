@@ -33,7 +33,7 @@ public sealed record OrangeArchitectureOptions(string GameName, IReadOnlyList<As
 
     /// <summary>True when <paramref name="ns"/> is <c>GameName</c> or one of its conventional
     /// subspaces (<c>GameName.Vocabulary</c>, <c>GameName.Components</c>, ...)—the namespaces
-    /// whose sealing Eight and Nine enforce.</summary>
+    /// whose sealing TypesAreInNamedNamespaces enforces.</summary>
     internal bool IsNamed(string ns) =>
         ns == GameName || NamedNamespaceNames.Any(name => IsWithin(ns, $"{GameName}.{name}"));
 
