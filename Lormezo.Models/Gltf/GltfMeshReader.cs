@@ -255,7 +255,7 @@ internal static class GltfMeshReader
             throw new InvalidDataException($"{name}: {indices.Length} indices do not form whole triangles.");
         }
         // 5125 is the component type of unsigned 32-bit integers.
-        bool is32 = indexData.ComponentType == 5125;
+        bool is32 = indexData.ComponentType == AccessorReader.UnsignedInt;
         uint highest = 0;
         foreach (uint index in indices)
         {
