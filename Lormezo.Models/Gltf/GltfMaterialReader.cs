@@ -142,9 +142,9 @@ internal static class GltfMaterialReader
                 pixels += (long)width * height;
                 // The limit is 2^28 pixels over all distinct images, e.g. 16384 by 16384 images
                 // fill it.
-                if (pixels > 268_435_456L)
+                if (pixels > ImageHeader.MaxTotalPixels)
                 {
-                    throw new InvalidDataException($"images[{imageIndex}]: the images together have more than {268_435_456L} pixels.");
+                    throw new InvalidDataException($"images[{imageIndex}]: the images together have more than {ImageHeader.MaxTotalPixels} pixels.");
                 }
             }
             bytes[imageIndex] = data;
