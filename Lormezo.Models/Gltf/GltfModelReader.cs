@@ -153,8 +153,8 @@ internal static class GltfModelReader
 			throw new InvalidDataException("asset.version is missing.");
 		}
 
-		Version file = ParseVersion(version, "asset.version");
-		if (file.Major != 2)
+		Version parsedVersion = ParseVersion(version, "asset.version");
+		if (parsedVersion.Major != 2)
 		{
 			throw new NotSupportedException("asset.version is " + version + "; only glTF 2.x is supported.");
 		}
@@ -162,17 +162,17 @@ internal static class GltfModelReader
 		string? minVersion = asset!.MinVersion;
 		if (minVersion is not null)
 		{
-			Version read = ParseVersion(minVersion, "asset.minVersion");
+			Version parsedMinVersion = ParseVersion(minVersion, "asset.minVersion");
 			// Version compares major first and then minor, so 2.1 is greater than 2.0 and less
 			// than 3.0.
-			if (read > file)
+			if (parsedMinVersion > parsedVersion)
 			{
 				throw new InvalidDataException($"asset.minVersion {minVersion} is greater than asset.version {version}.");
 			}
 
 			// A file may be 2.5, but if its minVersion is 2.1 or later then it cannot be read by a
 			// 2.0 reader.
-			if (read > new Version(2, 0))
+			if (parsedMinVersion > new Version(2, 0))
 			{
 				throw new NotSupportedException("asset.minVersion is " + minVersion + "; only files readable by glTF 2.0 are supported.");
 			}
