@@ -24,7 +24,7 @@ internal static class GltfAnimationReader
         for (int i = 0; i < animationDtos.Length; i++)
         {
             GltfAnimationDto animationDto = animationDtos[i];
-            string animation = $"animations[{i}]";
+            string animationName = $"animations[{i}]";
             GltfAnimationChannelDto[] channelDtos = animationDto.Channels ?? [];
             GltfAnimationSamplerDto[] samplerDtos = animationDto.Samplers ?? [];
 
@@ -36,7 +36,7 @@ internal static class GltfAnimationReader
             for (int channelIndex = 0; channelIndex < channelDtos.Length; channelIndex++)
             {
                 GltfAnimationChannelDto channelDto = channelDtos[channelIndex];
-                string channelName = $"{animation}.channels[{channelIndex}]";
+                string channelName = $"{animationName}.channels[{channelIndex}]";
                 GltfAnimationTargetDto target = channelDto.Target ?? throw new InvalidDataException($"{channelName}: target is missing.");
 
                 // A channel without a node is skipped before its path or sampler is checked, so a
@@ -79,7 +79,7 @@ internal static class GltfAnimationReader
                     throw new InvalidDataException(channelDto.Sampler is { } outOfRange ? $"{channelName}: sampler {outOfRange} is out of range." : $"{channelName}: sampler is missing.");
                 }
 
-                channels.Add(ReadChannel(samplerDtos[samplerIndex], $"{animation}.samplers[{samplerIndex}]", nodeIndex, path, accessors, timesByInput, outputs));
+                channels.Add(ReadChannel(samplerDtos[samplerIndex], $"{animationName}.samplers[{samplerIndex}]", nodeIndex, path, accessors, timesByInput, outputs));
             }
 
             animations.Add(new ModelAnimation(animationDto.Name ?? "", channels.ToImmutable(), modelNodes));
