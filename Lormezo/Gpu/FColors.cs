@@ -2,8 +2,7 @@ namespace Lormezo.Gpu;
 
 /// <summary>
 /// Shared colour constants with components as floats in 0..1, in the order red, green, blue, alpha.
-/// Fields are static readonly, so each reference always yields the same value. Callers should not
-/// rely on reference identity, since FColor's shape is not shown here.
+/// Fields are static readonly, so each reference always yields the same value.
 /// </summary>
 public static class FColors
 {
