@@ -71,7 +71,7 @@ public sealed class StubAudioSystem : AudioSystem
 
     internal override nint OpenStreamCore(ReadOnlySpan<char> path)
     {
-        nint handle = (nint)NextHandle<byte>();
+        nint handle = NextHandle<byte>();
         using Lock.Scope _ = _lock.EnterScope();
         _streamPaths[handle] = path.ToString();
         return handle;

@@ -103,7 +103,7 @@ namespace Lormezo.Testing
         {
             // The handle is a counter cast to a pointer, never dereferenced; it only gives each
             // cursor a distinct non-null handle, starting at 1.
-            Pointer<SDL_Cursor> handle = (Pointer<SDL_Cursor>)(SDL_Cursor*)(nint)Interlocked.Increment(ref this._lastHandle);
+            Pointer<SDL_Cursor> handle = (SDL_Cursor*)Interlocked.Increment(ref this._lastHandle);
             Cursor cursor = new(this, handle);
             this._cursors.Add(cursor);
             return cursor;

@@ -142,7 +142,7 @@ public sealed class StubGamepadService : IGamepadService
         // The gamepad is captured inside the delegate because Raise takes an Action and cannot
         // return a value.
         Raise(() => gamepad =
-            _gamepadService.AddGamepad((SDL_JoystickID)(int)_lastDeviceId)
+            _gamepadService.AddGamepad((SDL_JoystickID)_lastDeviceId)
         );
 
         // AddGamepad has run by this point unless Raise threw, so the null-forgiving operator only
@@ -297,7 +297,7 @@ public sealed class StubGamepadService : IGamepadService
 
         // The cast mirrors the one in Connect, turning the stored device id back into the joystick
         // id the inner service keys on.
-        return (SDL_JoystickID)(int)gamepad.DeviceId;
+        return (SDL_JoystickID)gamepad.DeviceId;
     }
 
     internal static void ValidateButton(GamepadButton button)

@@ -192,7 +192,7 @@ public sealed class StubGpuDevice : GpuDevice
 
         // Plain textures have one layer, so only layer 0 is valid for them.
         ArgumentOutOfRangeException.ThrowIfGreaterThanOrEqual(
-            layer, (uint)(texture is TextureArray array ? array.LayerCount : 1)
+            layer, texture is TextureArray array ? array.LayerCount : 1
         );
 
         using (_lock.EnterScope())
@@ -282,12 +282,12 @@ public sealed class StubGpuDevice : GpuDevice
     {
         // Interlocked keeps handles unique even when resources are created on several threads; the
         // counter value is used as the pointer itself and is never dereferenced.
-        return (Pointer<T>)(T*)(nint)Interlocked.Increment(ref _lastHandle);
+        return (T*)Interlocked.Increment(ref _lastHandle);
     }
 
     internal static nint HandleOf<T>(Pointer<T> pointer) where T : unmanaged
     {
-        return (nint)pointer;
+        return pointer;
     }
 
     internal override string DeviceName => "Lormezo stub GPU device";
