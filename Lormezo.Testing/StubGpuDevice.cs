@@ -273,8 +273,7 @@ public sealed class StubGpuDevice : GpuDevice
             var contents = MemoryMarshal.Cast<byte, T>(_bufferContents[HandleOf(buffer)]);
             // The slice keeps only the first size elements, leaving out any trailing bytes beyond
             // them.
-            var sliced = contents[..size];
-            return sliced.ToArray();
+            return contents[..size].ToArray();
         }
     }
 
