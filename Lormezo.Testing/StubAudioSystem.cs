@@ -21,7 +21,7 @@ public sealed class StubAudioSystem : AudioSystem
     private readonly Dictionary<nint, string> _audioPaths = [];
     private readonly Dictionary<nint, string> _streamPaths = [];
     /// <summary>
-    /// Shared by audio, stream, fence-free track handles alike, so no two handles of any kind are
+    /// Shared by audio, stream and track handles alike, so no two handles of any kind are
     /// equal; starts at 0, so the first handle is 1 and none is null.
     /// </summary>
     private long _lastHandle;

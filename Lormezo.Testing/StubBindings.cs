@@ -11,7 +11,7 @@ namespace Lormezo.Testing;
 /// Slot-overwrite semantics for stub render-pass bindings, shared by the
 /// sampler, vertex-storage and fragment-storage bind sites. Binding a run of
 /// resources at a base slot replaces exactly the slots it names
-/// (<c>first + i</c>): later binds with different bases contribute unrelated
+/// (<c>slot + i</c>): later binds with different bases contribute unrelated
 /// slots, and binding at a slot replaces whatever was bound there — which is the
 /// contract a headless report of "which resource was bound where" must honour.
 /// </summary>

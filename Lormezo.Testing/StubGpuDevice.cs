@@ -50,7 +50,7 @@ public sealed record StubGpuDeviceOptions
 /// Buffer and texture uploads are also applied to the contents read back by
 /// <see cref="ReadVertexBuffer{T}" />, <see cref="ReadIndexBuffer" />,
 /// <see cref="ReadStorageBuffer{T}" />, and <see cref="ReadTexture" />.
-/// <see cref="CommandBuffer.WaitForGpu" /> returns without waiting since there is no GPU.
+/// <see cref="GpuDevice.WaitForFences" /> returns without waiting since there is no GPU.
 /// </para>
 /// </remarks>
 /// <example>
